@@ -32,3 +32,10 @@ public interface IDockableWindow
     Task<bool> TryClose();
     void ShowSection(string section);
 }
+
+/// <summary>
+/// The guest program as the host's tab holds it; the tab calls no member of it yet.
+/// </summary>
+public interface IGuestApplication
+{
+}
