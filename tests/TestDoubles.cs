@@ -61,4 +61,22 @@ internal sealed class Joined
         string packet = DockHostRegistration.CreateSitePacket(Tab, () => container, () => Interlocked.Increment(ref Completions), "test", Logger);
         Connection = DockGuestRegistration.ConnectToSite(packet, Logger);
     }
+
+    public TestWindow Announce(Func<Task<bool>>? tryClose = null)
+    {
+        var window = new TestWindow(tryClose ?? (() => Task.FromResult(true)));
+        DockGuestRegistration.Announce(Connection.Site, new TestGuest(), window, new WindowsHwnd(0x77), "Report.txt", "guest.exe Report.txt", Logger);
+        return window;
+    }
+}
+
+internal sealed class TestGuest : IGuestApplication;
+
+/// <summary>The guest's window: answers TryClose with the given task and records the section shown.</summary>
+internal sealed class TestWindow(Func<Task<bool>> tryClose) : IDockableWindow
+{
+    public string? Section;
+
+    public Task<bool> TryClose() => tryClose();
+    public void ShowSection(string section) => Section = section;
 }
