@@ -22,7 +22,7 @@ internal sealed class DockableWindowProxy : IDockableWindow
     public Task<bool> TryClose()
     {
         var completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        remoteWindow.BeginTryClose(new TryCloseCallbackStub((operationId, closed, hresult) =>
+        remoteWindow.BeginTryClose(new TryCloseCallbackStub((_, closed, hresult) =>
         {
             if (hresult < 0)
                 completion.TrySetException(Marshal.GetExceptionForHR(hresult)!);
