@@ -75,18 +75,18 @@ namespace QuareFen.Docking.Shared
             ArgumentNullException.ThrowIfNull(logger);
 
             ComInterop.InProcessProxyStubRegistrar.Register();
-            byte[] packet = System.Convert.FromBase64String(base64SitePacket);
+            byte[] packet = Convert.FromBase64String(base64SitePacket);
             logger.LogInfo($"[TabbedWindows] DockGuestRegistration connecting through a host site ({packet.Length} bytes).");
 
-            Com.IComDockHostSite comSite = ComInterop.MarshaledInterface.Consume<Com.IComDockHostSite>(Com.ComDockHostSiteIid.Value, packet);
-            var site = new DockHostSiteProxy(Ownership.Transfer<Com.IComDockHostSite>(
+            IComDockHostSite comSite = ComInterop.MarshaledInterface.Consume<IComDockHostSite>(ComDockHostSiteIid.Value, packet);
+            var site = new DockHostSiteProxy(Ownership.Transfer(
                 comSite, ComInterop.ComReleaseHandle.Create(comSite)));
             try
             {
                 nint container = comSite.GetLaunchContainer();
-                if (container == IntPtr.Zero)
+                if (container == nint.Zero)
                 {
-                    throw new System.InvalidOperationException("The host reports no embedded container for this launch; the tab is gone or its window never loaded.");
+                    throw new InvalidOperationException("The host reports no embedded container for this launch; the tab is gone or its window never loaded.");
                 }
 
                 logger.LogInfo($"[TabbedWindows] DockGuestRegistration connected; launch container 0x{container:X}.");
