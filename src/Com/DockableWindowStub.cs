@@ -3,13 +3,13 @@ using System.Runtime.InteropServices.Marshalling;
 
 namespace QuareFen.Docking.Shared.Com;
 
+/// <summary>
+/// Exposes the guest's window to COM as IComDockableWindow.
+/// </summary>
 [GeneratedComClass]
 [Guid("b7a2e9d4-5c18-4f63-8e0b-2d94a6f17c35")]
 internal sealed partial class DockableWindowStub : IComDockableWindow
 {
-    /// <summary>
-    /// Exposes the guest's window to COM as IComDockableWindow.
-    /// </summary>
     private readonly IDockableWindow window;
     private int lastOperationId;
 
